@@ -139,7 +139,7 @@ namespace SignIn
                                 Adapter item = adapterCollections[i];
                                 if (item.NetConnectionID != null)
                                 {
-                                    if (item.NetConnectionID == "本地连接" || item.NetConnectionID == "本地連線" || item.NetConnectionID == "Local connection")
+                                    if (item.NetConnectionID == "本地连接" || item.NetConnectionID == "本地連線" || item.NetConnectionID.ToUpper() == "LOCAL CONNECTION")
                                     {
                                         adapter = item;
                                         success = true;

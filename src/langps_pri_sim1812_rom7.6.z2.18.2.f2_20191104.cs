@@ -26,6 +26,7 @@ namespace SignIn
             AppConfig ac = new AppConfig(System.Windows.Forms.Application.StartupPath + @"\app.config");
             config_providerName = ac.GetConnectionStrings_providerName("providerName");
             config_connectionString = ac.GetConnectionStrings("connectionString");
+            providerName = string.IsNullOrEmpty(config_providerName) ? defaultProviderName : config_providerName;
         }
 
         private static string connectionString
