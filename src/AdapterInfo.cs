@@ -84,7 +84,10 @@ namespace SignIn
                     }
                     adapterCollections.Add(adapter);
                 }
+                mbo.Dispose();
             }
+            mboCollection.Dispose();
+            mboSearcher.Dispose();
 
             localAdapter = GetLocalAdapter();
  
@@ -237,6 +240,7 @@ namespace SignIn
             // If the class key is missing, OpenSubKey returns null and this throws. The
             // constructor's catch absorbs it.
             string[] names = rk.GetSubKeyNames();
+            rk.Close();
 
             for (int i = 0; i < names.Length; i++)
             {
@@ -251,6 +255,7 @@ namespace SignIn
                     rk = rkLocalMachine.OpenSubKey(key + "\\" + names[i]);
                     object NetCfgInstanceId = rk.GetValue("NetCfgInstanceId", null);      // 物理安装的网络适配器的注册表标识符
                     object networkaddress = rk.GetValue("networkaddress", null);
+                    rk.Close();
                     // Entries without NetCfgInstanceId get no row, so they can never join in
                     // GetRegCross.
                     if (NetCfgInstanceId != null)
@@ -281,6 +286,7 @@ namespace SignIn
             // This loop has no per-entry try, so any exception loses the whole table and leaves
             // regNetwork null.
             string[] names = rk.GetSubKeyNames();
+            rk.Close();
 
             for (int i = 0; i < names.Length; i++)
             {
@@ -294,6 +300,7 @@ namespace SignIn
                 {
                     object Name = rk.GetValue("Name", null);      // 连接名称
                     object PnpInstanceID = rk.GetValue("PnpInstanceID", null);
+                    rk.Close();
                     if (Name != null && PnpInstanceID != null)
                     {
                         DataRow dr = dt.NewRow();

@@ -37,7 +37,10 @@ namespace SignIn
                 Config.FullBackGround = tbxPath.Text.Trim();                
                 if( File.Exists(Config.FullBackGround) )
                 {
-                    // Image.FromFile keeps the file open until the image is disposed.
+                    // Image.FromFile keeps the file open until the image is disposed, so the
+                    // earlier image is disposed first.
+                    if (picbBG.Image != null)
+                        picbBG.Image.Dispose();
                     picbBG.Image = Image.FromFile(Config.FullBackGround);
                 }
                 

@@ -20,9 +20,9 @@ namespace SignIn
                 if (!string.IsNullOrEmpty(serviceUrl) && !serviceUrl.Trim().ToLower().EndsWith(".asmx"))
                 {
                     if (serviceUrl.Trim().EndsWith("/"))
-                        return serviceUrl + "webapi/fingersignin.asmx";
+                        return serviceUrl.Trim() + "webapi/fingersignin.asmx";
                     else
-                        return serviceUrl + "/webapi/fingersignin.asmx";
+                        return serviceUrl.Trim() + "/webapi/fingersignin.asmx";
                 }
                 else
                     return serviceUrl;

@@ -10,7 +10,7 @@ using System.Text;
 
 namespace System.Management
 {
-    internal class ManagementObjectSearcher
+    internal class ManagementObjectSearcher : ComponentModel.Component
     {
         public ManagementObjectSearcher(string queryString)
         {
@@ -64,7 +64,7 @@ namespace System.Management
         }
     }
 
-    internal class ManagementObjectCollection : IEnumerable
+    internal class ManagementObjectCollection : IEnumerable, IDisposable
     {
         internal List<ManagementObject> Items = new List<ManagementObject>();
 
@@ -72,9 +72,16 @@ namespace System.Management
         {
             return Items.GetEnumerator();
         }
+
+        /// <summary>
+        /// 替身不占 WMI 资源，无可释放
+        /// </summary>
+        public void Dispose()
+        {
+        }
     }
 
-    internal class ManagementObject
+    internal class ManagementObject : ComponentModel.Component
     {
         internal Dictionary<string, object> Properties = new Dictionary<string, object>();
 
