@@ -51,7 +51,6 @@ namespace SignIn
                 // The query cannot reject a MAC that is blank or only spaces, so this check does.
                 if (mbo["MacAddress"] != null && mbo["MacAddress"].ToString().Trim() != "")
                 {
-                    string pnpDeviceID = GetUpperTrim(mbo["PNPDeviceID"]);
                     Adapter adapter = new Adapter();
                     adapter.AdapterType = mbo["AdapterType"] != null ? mbo["AdapterType"].ToString() : null;
                     adapter.Index = mbo["Index"] != null ? Convert.ToInt32(mbo["Index"]) : 0;
@@ -290,8 +289,6 @@ namespace SignIn
 
             for (int i = 0; i < names.Length; i++)
             {
-                string s = names[i];
-
                 // Null when this entry has no Connection subkey; such entries are skipped, as are
                 // those missing Name or PnpInstanceID.
                 rk = rkLocalMachine.OpenSubKey(key + "\\" + names[i] + "\\Connection");

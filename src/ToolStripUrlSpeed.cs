@@ -21,15 +21,11 @@ namespace SignIn
         {
             // Keep the base call; it wires the host's own event handling to the control.
             base.OnSubscribeControlEvents(c);
-
-            UrlSpeed dtp = (UrlSpeed)c;
         }
 
         protected override void OnUnsubscribeControlEvents(Control c)
         {
             base.OnUnsubscribeControlEvents(c);
-
-            UrlSpeed dtp = (UrlSpeed)c;
         }
 
         public event DateRangeEventHandler DateChanged;
